@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ComboFeedbackColorManager : MonoBehaviour
+{
+    public ComboController combo;
+    public Color[] levelColors;
+
+    private void Start() {
+        // Subscribes to a static event with no matching unsubscribe, so a destroyed instance stays
+        // in the handler list.
+        ComboController.OnComboBarStageChange += SetColor;
+    }
+
+    private void SetColor() {
+        // Stages beyond the colour list keep their last colour.
+        if (combo.comboLevelStage < levelColors.Length) {
+            GetComponent<Image>().color = levelColors[combo.comboLevelStage];
+        }
+    }
+}

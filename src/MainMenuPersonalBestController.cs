@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class MainMenuPersonalBestController : MonoBehaviour
+{
+    private void Start()
+    {
+        GameManager.OnHighscoreChange += DetermineExistence;
+    }
+
+    private void DetermineExistence(string message, GameManager.GameData data)
+    {
+        // Shown only once a positive highscore exists.
+        gameObject.SetActive(data.highscore > 0);
+    }
+}
