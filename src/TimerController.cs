@@ -55,6 +55,7 @@ public class TimerController : MonoBehaviour
                 // The divisor is shortened by the fade-in allowance so the bar starts slightly
                 // over full while fading in, e.g. 5 and 0.5 give 4.8 / 4.5.
                 progressBar.fillAmount = time / (showTimerProgressThreshold - timerFadeInCompensationTime);
+                UpdateTimerText();
 
                 // The positive check stops ticking once the last whole second (0) is reached.
                 if (nextSecondThreshold > 0 && time < nextSecondThreshold)

@@ -1,0 +1,26 @@
+// Starts the game as Unity's player would, then reads one command a line from standard input.
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+        string prefs = Path.Combine(AppContext.BaseDirectory, "player.prefs");
+        bool slideShow = false;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--prefs") prefs = args[++i];
+            else if (args[i] == "--slideshow") slideShow = true;
+        }
+        PlayerPrefs.path = prefs;
+        GameHost host = new GameHost(slideShow);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            if (Console.IsInputRedirected) Console.WriteLine("> " + line);
+            if (!host.Execute(line)) break;
+        }
+    }
+}

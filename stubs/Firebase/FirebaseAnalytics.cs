@@ -1,0 +1,57 @@
+// Stands in for Firebase's Unity SDK (Analytics); prints what the game reports instead of sending it.
+using System;
+using System.Globalization;
+using System.Text;
+
+namespace Firebase.Analytics
+{
+    public static class FirebaseAnalytics
+    {
+        public const string EventAppOpen = "app_open";
+        public const string ParameterScore = "score";
+
+        // Collection is on by default; only SetAnalyticsCollectionEnabled(true) turns it back on.
+        internal static bool collectionEnabled = true;
+
+        public static void LogEvent(string name)
+        {
+            LogEvent(name, new Parameter[0]);
+        }
+
+        public static void LogEvent(string name, params Parameter[] parameters)
+        {
+            if (!collectionEnabled)
+            {
+                return;
+            }
+
+            StringBuilder line = new StringBuilder("analytics: ").Append(name);
+            if (parameters != null)
+            {
+                foreach (Parameter parameter in parameters)
+                {
+                    line.Append(' ')
+                        .Append(parameter.name)
+                        .Append('=')
+                        .Append(Convert.ToString(parameter.value, CultureInfo.InvariantCulture));
+                }
+            }
+            Console.WriteLine(line.ToString());
+        }
+
+        public static void SetCurrentScreen(string screenName, string screenClass)
+        {
+            if (!collectionEnabled)
+            {
+                return;
+            }
+
+            Console.WriteLine("analytics: screen " + screenName + " " + screenClass);
+        }
+
+        public static void SetAnalyticsCollectionEnabled(bool enabled)
+        {
+            collectionEnabled = enabled;
+        }
+    }
+}
