@@ -1,9 +1,11 @@
 // The player's part: runs frames, passes touches, keys, button clicks and focus changes on to the
 // scene's scripts, and prints what the screen shows.
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -55,6 +57,9 @@ public class GameHost
                 Runtime.Broadcast("OnApplicationPause", bool.Parse(words[1]));
                 Runtime.Step();
                 break;
+            case "post":
+                Post(rest);
+                break;
             case "show":
                 Console.Write(Show());
                 break;
@@ -65,6 +70,18 @@ public class GameHost
                 break;
         }
         return true;
+    }
+
+    // As a caller in the game would, then frames until the upload has ended (or 40 s have passed).
+    void Post(string csv)
+    {
+        scene.analyticsProcessor.PostData(csv);
+        Stopwatch clock = Stopwatch.StartNew();
+        while (Runtime.HasCoroutines(scene.analyticsProcessor) && clock.Elapsed.TotalSeconds < 40)
+        {
+            Thread.Sleep(16);
+            Runtime.Step();
+        }
     }
 
     static float Number(string word)

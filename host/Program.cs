@@ -9,13 +9,16 @@ public static class Program
     {
         string prefs = Path.Combine(AppContext.BaseDirectory, "player.prefs");
         bool slideShow = false;
+        string analyticsUrl = null;
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--prefs") prefs = args[++i];
             else if (args[i] == "--slideshow") slideShow = true;
+            else if (args[i] == "--analytics-url") analyticsUrl = args[++i];
         }
         PlayerPrefs.path = prefs;
         GameHost host = new GameHost(slideShow);
+        if (analyticsUrl != null) host.scene.analyticsProcessor.analyticsUrl = analyticsUrl;
         string line;
         while ((line = Console.ReadLine()) != null)
         {

@@ -6,6 +6,7 @@ using UnityEngine.Networking;
 public class AnalyticsProcessor : MonoBehaviour
 {
     public string data = "";
+    public string analyticsUrl = "http://analytics.example/app/analytics.php";
 
     [System.Serializable]
     public class AnalyticsObject {
@@ -22,7 +23,7 @@ public class AnalyticsProcessor : MonoBehaviour
     }
 
     IEnumerator Upload(AnalyticsObject obj) {
-        UnityWebRequest request = new UnityWebRequest("http://analytics.example/app/analytics.php", "POST");
+        UnityWebRequest request = new UnityWebRequest(analyticsUrl, "POST");
         byte[] rawData = System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(obj));
         request.uploadHandler = new UploadHandlerRaw(rawData);
         request.SetRequestHeader("Content-Type", "application/json");

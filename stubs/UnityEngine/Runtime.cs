@@ -114,6 +114,12 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Sorted()) if (Running(mb)) Call(mb, message, new[] { value });
         }
 
+        // Non-Unity extra: whether a script has coroutines not yet ended (the host waits on them).
+        public static bool HasCoroutines(MonoBehaviour owner)
+        {
+            return coroutines.Any(c => c.owner == owner && !c.stopped);
+        }
+
         static bool Running(MonoBehaviour mb)
         {
             return !mb.destroyed && mb.enabledFlag && mb.gameObject.activeInHierarchy;
