@@ -318,10 +318,11 @@ namespace UnityEngine
             }
         }
 
+        // The parent's rotation turns the local offset (parents' scale is left out).
         public Vector3 position
         {
-            get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }
-            set { localPosition = parentTransform == null ? value : value - parentTransform.position; }
+            get { return parentTransform == null ? localPosition : parentTransform.position + Vector3.From(Num.Vector3.Transform(localPosition.ToNum(), parentTransform.rotation)); }
+            set { localPosition = parentTransform == null ? value : Vector3.From(Num.Vector3.Transform((value - parentTransform.position).ToNum(), Num.Quaternion.Inverse(parentTransform.rotation))); }
         }
 
         internal Num.Quaternion localRotation

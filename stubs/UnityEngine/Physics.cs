@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Num = System.Numerics;
 
 namespace UnityEngine
 {
@@ -60,7 +61,7 @@ namespace UnityEngine
         }
     }
 
-    // Bounds follow position, centre, size and scale; rotation is not applied.
+    // Bounds are the axis-aligned box around the turned, scaled box, as in Unity.
     public class BoxCollider : Collider
     {
         public Vector3 center;
@@ -71,8 +72,12 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.lossyScale;
-                Vector3 c = transform.position + new Vector3(center.x * s.x, center.y * s.y, center.z * s.z);
-                return new Bounds(c, new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z)));
+                Num.Quaternion r = transform.rotation;
+                Vector3 c = transform.position + Vector3.From(Num.Vector3.Transform(new Num.Vector3(center.x * s.x, center.y * s.y, center.z * s.z), r));
+                Num.Vector3 extent = Num.Vector3.Abs(Num.Vector3.Transform(Num.Vector3.UnitX * size.x * s.x, r))
+                    + Num.Vector3.Abs(Num.Vector3.Transform(Num.Vector3.UnitY * size.y * s.y, r))
+                    + Num.Vector3.Abs(Num.Vector3.Transform(Num.Vector3.UnitZ * size.z * s.z, r));
+                return new Bounds(c, Vector3.From(extent));
             }
         }
     }
