@@ -9,7 +9,14 @@ namespace UnityEngine.UI
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public float fillAmount = 1;
+        float fill = 1;
+
+        // Unity keeps the fill between 0 and 1.
+        public float fillAmount
+        {
+            get { return fill; }
+            set { fill = Mathf.Clamp01(value); }
+        }
     }
 
     public class Text : Behaviour
