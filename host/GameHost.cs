@@ -46,7 +46,15 @@ public class GameHost
                 Runtime.Step();
                 break;
             case "click":
-                Click(words[1]);
+                // A button's handler that throws is logged and play goes on, as in Unity.
+                try
+                {
+                    Click(words[1]);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
+                }
                 Runtime.Step();
                 break;
             case "focus":
