@@ -108,9 +108,10 @@ public class AnalyticsEventManager : MonoBehaviour
     public void SetAnalyticsState(bool state) {
         if (state) {
             analyticsEnabled = 1;
-            // Consent is set to 1 before dispatching, so the opt-in event itself can be sent.
-            Dispatch("analytics_state_changed", new Parameter[] {new Parameter("state", 1L)});
+            // Consent and collection are turned on before dispatching, so the opt-in event itself
+            // can be sent.
             FirebaseAnalytics.SetAnalyticsCollectionEnabled(true);
+            Dispatch("analytics_state_changed", new Parameter[] {new Parameter("state", 1L)});
         } else {
             analyticsEnabled = 0;
             // Sent while analyticsEnabled is already 0, so Dispatch drops this event.
