@@ -1,4 +1,5 @@
 // Stands in for Firebase's Unity SDK (Analytics); prints what the game reports instead of sending it.
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Firebase
@@ -6,12 +7,14 @@ namespace Firebase
     public class FirebaseApp
     {
         /// <summary>
-        /// Always Available, but completed on a worker thread so an await resumes later through the
-        /// caller's synchronization context, as in Unity.
+        /// Always Available, but completed on the next frame through the caller's synchronization
+        /// context, so an await resumes later as in Unity, at the same frame on every run.
         /// </summary>
         public static Task<DependencyStatus> CheckAndFixDependenciesAsync()
         {
-            return Task.Run(() => DependencyStatus.Available);
+            TaskCompletionSource<DependencyStatus> done = new TaskCompletionSource<DependencyStatus>();
+            SynchronizationContext.Current.Post(_ => done.SetResult(DependencyStatus.Available), null);
+            return done.Task;
         }
     }
 }
