@@ -61,7 +61,6 @@ namespace UnityEngine
 
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 one { get { return new Vector3(1, 1, 1); } }
-        public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 
         public float magnitude
         {

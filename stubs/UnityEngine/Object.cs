@@ -49,11 +49,6 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return Instantiate(original, null);
@@ -259,11 +254,6 @@ namespace UnityEngine
                     Runtime.Call(mb, value ? "OnEnable" : "OnDisable", null);
                 }
             }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledFlag && gameObject.activeInHierarchy; }
         }
     }
 

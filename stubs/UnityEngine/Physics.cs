@@ -178,7 +178,6 @@ namespace UnityEngine
     // Orthographic, looking along +z from its position.
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
         public Color backgroundColor;
 
@@ -226,7 +225,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public Vector2 deltaPosition;
         public TouchPhase phase;
