@@ -2,7 +2,6 @@
 // clips and events, audio that prints what it plays, player prefs in a file, resources loaded from
 // Resources/ beside the game's binary, and JsonUtility.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -368,7 +367,6 @@ namespace UnityEngine
             if (type == typeof(string)) return value.GetString();
             if (type == typeof(int)) return value.GetInt32();
             if (type == typeof(float)) return value.GetSingle();
-            if (type == typeof(double)) return value.GetDouble();
             if (type == typeof(bool)) return value.GetBoolean();
             if (type.IsEnum) return Enum.ToObject(type, value.GetInt32());
             if (type.IsArray)
@@ -378,15 +376,7 @@ namespace UnityEngine
                 foreach (JsonElement item in value.EnumerateArray()) array.SetValue(Read(item, type.GetElementType()), i++);
                 return array;
             }
-            if (typeof(IList).IsAssignableFrom(type))
-            {
-                IList list = (IList)Activator.CreateInstance(type);
-                foreach (JsonElement item in value.EnumerateArray()) list.Add(Read(item, type.GetGenericArguments()[0]));
-                return list;
-            }
-            object nested = Activator.CreateInstance(type, true);
-            Fill(nested, value);
-            return nested;
+            throw new NotSupportedException(type.Name);
         }
 
         static void Write(Utf8JsonWriter writer, object value)
@@ -398,13 +388,6 @@ namespace UnityEngine
                 case bool b: writer.WriteBooleanValue(b); return;
                 case int i: writer.WriteNumberValue(i); return;
                 case float f: writer.WriteNumberValue(f); return;
-                case double d: writer.WriteNumberValue(d); return;
-                case Enum e: writer.WriteNumberValue(Convert.ToInt32(e)); return;
-                case IEnumerable items:
-                    writer.WriteStartArray();
-                    foreach (object item in items) Write(writer, item);
-                    writer.WriteEndArray();
-                    return;
             }
             writer.WriteStartObject();
             foreach (FieldInfo f in Fields(value.GetType()))

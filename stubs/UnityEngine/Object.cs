@@ -468,7 +468,6 @@ namespace UnityEngine
     public class Coroutine
     {
         internal bool stopped;
-        internal bool done;
     }
 
     public class YieldInstruction { }

@@ -255,7 +255,7 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             CoroutineState c = new CoroutineState { owner = owner, routine = routine, methodName = methodName };
-            if (routine == null) { c.done = true; return c; }
+            if (routine == null) return c;
             coroutines.Add(c);
             Advance(c);
             return c;
@@ -275,7 +275,6 @@ namespace UnityEngine
             }
             if (!more || c.stopped)
             {
-                c.done = true;
                 coroutines.Remove(c);
                 return;
             }
@@ -314,7 +313,6 @@ namespace UnityEngine
                 if (Time.frameCount <= startFrame) return false;
                 if (waitingOn is WaitForSeconds) return Time.time + 1e-5f >= resumeAt;
                 if (waitingOn is AsyncOperation op) return op.isDone;
-                if (waitingOn is Coroutine co) return co.done || co.stopped;
                 return true;
             }
         }
