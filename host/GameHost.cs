@@ -53,7 +53,7 @@ public class GameHost
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
+                    Runtime.Report(e);
                 }
                 Runtime.Step();
                 break;

@@ -246,7 +246,7 @@ namespace UnityEngine
             return found;
         }
 
-        internal static void Report(Exception e)
+        public static void Report(Exception e)
         {
             exceptions.Add(e);
             Console.WriteLine("exception: " + e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
