@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class MainMenuPersonalBestController : MonoBehaviour
 {
-    private void Start()
+    private void Awake()
     {
         GameManager.OnHighscoreChange += DetermineExistence;
     }

@@ -27,12 +27,6 @@ public class OnboardingManager : MonoBehaviour
         CubeButtonBehaviour.OnPlayerChoice += OnPlayerChoice;
     }
 
-    void OnDestroy()
-    {
-        // The event is static, so a destroyed manager must not stay subscribed.
-        CubeButtonBehaviour.OnPlayerChoice -= OnPlayerChoice;
-    }
-
     public void StartOnboarding(OnboardingScript script)
     {
         currentScript = script;
@@ -78,6 +72,9 @@ public class OnboardingManager : MonoBehaviour
         {
             scriptRunning = false;
             ClearLevelObjects();
+            // Leave the frame unturned, as the tutorial found it.
+            cube.Reset();
+            cube.ResetRotation();
             if (OnOnboardingComplete != null)
             {
                 OnOnboardingComplete(currentScript);

@@ -21,6 +21,7 @@ public class MenuTests
     {
         using (Play p = StartTests.AtFirstLevel())
         {
+            Assert.False(p.scene.ui.highscoreTexts[0].gameObject.activeSelf);
             p.Do("click pause", "click menu");
             Assert.True(p.scene.ui.mainMenu.gameObject.activeInHierarchy);
             p.Do("click play", "wait 1", "click continue", "wait 2.5");

@@ -206,6 +206,7 @@ public class PlayTests
             Assert.Equal("JOIN\nSHAPES", T("Level Text").text);
             Assert.True(Shown("Join Animation(Clone)"));
             p.Do("click continue", "wait 2");
+            Assert.Equal(Vector3.zero, Play.Find("Cube").transform.localEulerAngles);
             Assert.EndsWith("-task", Play.Find("Task Spawner").GetComponentInChildren<Renderer>().sharedMaterial.name);
             Assert.EndsWith("-solution", Play.Find("Solution Spawner").GetComponentInChildren<Renderer>().sharedMaterial.name);
             Answer(p, true);

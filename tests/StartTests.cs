@@ -66,7 +66,7 @@ public class StartTests
             {
                 Assert.Equal(slides[i], Text("Slide Text"));
                 p.Do("click slot" + i);
-                Assert.Equal(Normalized(p.scene.gameManager.rotations[i]), Normalized(Play.Find("Cube").transform.localEulerAngles));
+                if (i < slides.Length - 1) Assert.Equal(Normalized(p.scene.gameManager.rotations[i]), Normalized(Play.Find("Cube").transform.localEulerAngles));
             }
             Assert.Equal(1, PlayerPrefs.GetInt("PlayerOnboardedInitial"));
             Assert.Equal(GameManager.GameState.Level, p.scene.gameManager.gameState);
