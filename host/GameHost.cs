@@ -18,6 +18,8 @@ public class GameHost
         Runtime.NewScene();
         scene = Scene.Build(slideShowMode);
         Runtime.StartScene();
+        // No input reaches the scripts before the first frame.
+        Runtime.Step();
     }
 
     // Runs one command line; false once the player quits.
@@ -32,11 +34,12 @@ public class GameHost
                 Runtime.Run(Number(words[1]));
                 break;
             case "tap":
-                Vector2 at = words.Length > 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+                Vector2? at = words.Length > 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
                     ? new Vector2(x, Number(words[2]))
                     : ScreenPoint(rest);
-                Touch(at, Vector2.zero, TouchPhase.Began);
-                Touch(at, Vector2.zero, TouchPhase.Ended);
+                if (at == null) break;
+                Touch(at.Value, Vector2.zero, TouchPhase.Began);
+                Touch(at.Value, Vector2.zero, TouchPhase.Ended);
                 break;
             case "drag":
                 Drag(string.Join(" ", words.Skip(1).Take(words.Length - 2)), Number(words[words.Length - 1]));
@@ -49,6 +52,8 @@ public class GameHost
                 // A button's handler that throws is logged and play goes on, as in Unity.
                 try
                 {
+                    // A click is handled within a frame, after that frame's pending Starts.
+                    Runtime.StartPending();
                     Click(words[1]);
                 }
                 catch (Exception e)
@@ -103,16 +108,20 @@ public class GameHost
         Runtime.Step();
     }
 
-    Vector2 ScreenPoint(string name)
+    // Where the object named is on screen; null, with a line printed, if it isn't shown.
+    static Vector2? ScreenPoint(string name)
     {
-        GameObject target = Runtime.Objects.First(g => g.name == name && g.activeInHierarchy);
-        return Camera.main.WorldToScreenPoint(target.transform.position);
+        GameObject target = Runtime.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+        if (target == null) Console.WriteLine("not on screen: " + name);
+        return target == null ? null : Camera.main.WorldToScreenPoint(target.transform.position);
     }
 
     void Drag(string name, float dx)
     {
         const int steps = 5;
-        Vector2 at = ScreenPoint(name);
+        Vector2? shown = ScreenPoint(name);
+        if (shown == null) return;
+        Vector2 at = shown.Value;
         Touch(at, Vector2.zero, TouchPhase.Began);
         for (int i = 1; i <= steps; i++)
         {

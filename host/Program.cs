@@ -17,6 +17,7 @@ public static class Program
             else if (args[i] == "--analytics-url") analyticsUrl = args[++i];
         }
         PlayerPrefs.path = prefs;
+        Firebase.Analytics.FirebaseAnalytics.settingsPath = prefs + ".analytics";
         GameHost host = new GameHost(slideShow);
         if (analyticsUrl != null) host.scene.analyticsProcessor.analyticsUrl = analyticsUrl;
         string line;

@@ -84,6 +84,11 @@ public class MenuTests
             Assert.Equal(1, PlayerPrefs.GetInt("AnalyticsEnabled"));
             Assert.Contains("analytics: screen stats Stats", p.Do("click stats"));
         }
+        using (Play p = new Play(1, false, ("AnalyticsEnabled", 0)))
+        {
+            Assert.DoesNotContain("analytics:", p.Do("wait 1.5", "click stats"));
+            Assert.False(p.scene.dataToggle.isOn);
+        }
     }
 
     [Fact]
@@ -106,7 +111,6 @@ public class MenuTests
     {
         using (Play p = new Play())
         {
-            p.Do("wait 0.02");
             AnalyticsEventManager analytics = p.scene.analytics;
             analytics.SetAnalyticsState(false);
             analytics.Dispatch("while_off");

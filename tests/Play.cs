@@ -25,7 +25,8 @@ public class Play : IDisposable
                 if (!f.IsLiteral && !f.IsInitOnly && (typeof(Delegate).IsAssignableFrom(f.FieldType) || typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))) f.SetValue(null, null);
             }
         }
-        Firebase.Analytics.FirebaseAnalytics.SetAnalyticsCollectionEnabled(true);
+        // Firebase keeps a saved opt-out of collection across runs, as the prefs keep AnalyticsEnabled.
+        Firebase.Analytics.FirebaseAnalytics.SetAnalyticsCollectionEnabled(!prefs.Contains(("AnalyticsEnabled", 0)));
         PlayerPrefs.path = null;
         foreach (var (key, value) in prefs) PlayerPrefs.SetInt(key, value);
         Console.SetOut(output);

@@ -1,6 +1,7 @@
 // Stands in for Firebase's Unity SDK (Analytics); prints what the game reports instead of sending it.
 using System;
 using System.Globalization;
+using System.IO;
 using System.Text;
 
 namespace Firebase.Analytics
@@ -11,7 +12,19 @@ namespace Firebase.Analytics
         public const string ParameterScore = "score";
 
         // Collection is on by default; only SetAnalyticsCollectionEnabled(true) turns it back on.
-        internal static bool collectionEnabled = true;
+        static bool collectionEnabled = true;
+        static string file;
+
+        // Non-Firebase extra: Firebase keeps the collection setting across app sessions; the host
+        // keeps it in this file. With none, it lasts for the run.
+        public static string settingsPath
+        {
+            set
+            {
+                file = value;
+                collectionEnabled = !File.Exists(file) || File.ReadAllText(file) != "0";
+            }
+        }
 
         public static void LogEvent(string name)
         {
@@ -52,6 +65,7 @@ namespace Firebase.Analytics
         public static void SetAnalyticsCollectionEnabled(bool enabled)
         {
             collectionEnabled = enabled;
+            if (file != null) File.WriteAllText(file, enabled ? "1" : "0");
         }
     }
 }

@@ -73,16 +73,7 @@ namespace UnityEngine
             Time.time += step;
             Time.frameCount++;
             context.Drain();
-
-            List<MonoBehaviour> live;
-            while ((live = Sorted().Where(b => !b.started && Running(b)).ToList()).Count > 0)
-            {
-                foreach (MonoBehaviour mb in live)
-                {
-                    mb.started = true;
-                    Call(mb, "Start", null);
-                }
-            }
+            StartPending();
 
             foreach (MonoBehaviour mb in Sorted()) if (Running(mb)) Call(mb, "FixedUpdate", null);
             foreach (Rigidbody rb in Components<Rigidbody>()) rb.Simulate(step);
@@ -106,6 +97,21 @@ namespace UnityEngine
             foreach (Object o in destroyQueue.ToList()) DestroyNow(o);
             destroyQueue.Clear();
             Input.Clear();
+        }
+
+        // Non-Unity extra: Start for each running script that has not had it yet (the host runs it
+        // before a click, as Unity handles input after the pending Starts).
+        public static void StartPending()
+        {
+            List<MonoBehaviour> live;
+            while ((live = Sorted().Where(b => !b.started && Running(b)).ToList()).Count > 0)
+            {
+                foreach (MonoBehaviour mb in live)
+                {
+                    mb.started = true;
+                    Call(mb, "Start", null);
+                }
+            }
         }
 
         // Sends a message such as OnApplicationFocus to every running script.
