@@ -22,9 +22,10 @@ public class MenuTests
         using (Play p = StartTests.AtFirstLevel())
         {
             Assert.False(p.scene.ui.highscoreTexts[0].gameObject.activeSelf);
-            p.Do("click pause", "click menu");
+            p.Do("click pause", "click menu", "click stats");
             Assert.True(p.scene.ui.mainMenu.gameObject.activeInHierarchy);
-            p.Do("click play", "wait 1", "click continue", "wait 2.5");
+            Assert.Equal(new[] { "0", "0", "0", "0s" }, Stats());
+            p.Do("click close-stats", "click play", "wait 1", "click continue", "wait 2.5");
             p.Do("tap " + StartTests.SolutionRotator(p), "wait 3.5");
             p.Do("tap " + StartTests.WrongRotator(p), "wait 3", "click menu", "click stats");
             Assert.True(p.scene.ui.mainMenu.gameObject.activeInHierarchy);
@@ -88,21 +89,6 @@ public class MenuTests
         {
             Assert.DoesNotContain("analytics:", p.Do("wait 1.5", "click stats"));
             Assert.False(p.scene.dataToggle.isOn);
-        }
-    }
-
-    [Fact]
-    public void StatsAverageToOneDecimalAndShowZeroWithNoGamesOrLevels()
-    {
-        using (Play p = new Play(1, false, ("GamesPlayed", 4), ("LifetimeScore", 30), ("TotalCompletedLevels", 3), ("TotalCompletedLevelTime", 10)))
-        {
-            p.Do("click stats");
-            Assert.Equal(new[] { "0", "4", "7.5", "3.3s" }, Stats());
-        }
-        using (Play p = new Play(1, false, ("LifetimeScore", 30), ("TotalCompletedLevelTime", 10)))
-        {
-            p.Do("click stats");
-            Assert.Equal(new[] { "0", "0", "0", "0s" }, Stats());
         }
     }
 

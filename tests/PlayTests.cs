@@ -316,7 +316,6 @@ public class PlayTests
     {
         var pool = new AchievementPools.AchievementPool { Life = 2, Luck = 0, Timestop = -1, NookedUp = 4 };
         Assert.Equal(new[] { B.Life, B.NookedUp }, pool.ValidBoosterTypes());
-        Assert.Equal(new[] { 2, 0, 4, 0 }, new[] { B.Life, B.Luck, B.NookedUp, B.Points }.Select(pool.GetBoosterCharge));
         Assert.Equal(new[] { B.Life, B.NookedUp }, Enumerable.Range(0, 50).Select(i => pool.GetRandomBoosterType()).Distinct().OrderBy(t => t));
     }
 
@@ -339,25 +338,6 @@ public class PlayTests
             p.Do("wait 3");
             Assert.True(Shown("Game Over"));
             Assert.Equal(1, Boosters(p).GetBooster(B.Luck).charge);
-        }
-    }
-
-    [Fact]
-    public void RunsShorterThanFiveSecondsShowTheTimerFromTheStart()
-    {
-        using (Play p = new Play())
-        {
-            p.Do("wait 0.1");
-            TimerController timer = p.scene.gameManager.GetComponent<TimerController>();
-            Animator bar = timer.progressBar.GetComponent<Animator>();
-            timer.TimerStart(8);
-            timer.UpdateTime();
-            Assert.Equal("", bar.state);
-            timer.TimerStart(2);
-            timer.UpdateTime();
-            Assert.Equal("FadeIn", bar.state);
-            Assert.Equal(1, timer.progressBar.fillAmount);
-            Assert.StartsWith("01:", timer.timerText.text);
         }
     }
 

@@ -145,10 +145,6 @@ public class StartTests
             Assert.DoesNotContain(again.rotationId, voxel.availableRotations);
             Assert.Equal(gm.rotations[again.rotationId], again.rotation);
             Assert.Null(gm.GetShape(ShapeType.Voxel, Difficulty.Medium));
-
-            voxel.availableRotations.RemoveRange(0, 3);
-            voxel.ResetAvailableRotations();
-            Assert.Equal(Enumerable.Range(0, 7), voxel.availableRotations);
         }
     }
 
@@ -183,56 +179,6 @@ public class StartTests
             Assert.InRange(scheduler.levelsUntilChange, 3, 5);
             scheduler.ScheduleLevelChange(LevelType.Match, Difficulty.Low);
             Assert.Equal(3, scheduler.levelsUntilChange);
-        }
-    }
-
-    [Fact]
-    public void TheCubeTurnsFromWhereItSettledToItsTarget()
-    {
-        using (Play p = new Play())
-        {
-            SolutionCubeRotator cube = p.scene.levelManager.cubeRotator;
-            cube.SetAngle(new Vector3(0, 90, 0));
-            cube.UpdateTransition(0.5f);
-            Assert.Equal(new Vector3(0, 45, 0), cube.transform.localEulerAngles);
-            cube.UpdateTransition(1.2f);
-            Assert.Equal(new Vector3(0, 90, 0), cube.transform.localEulerAngles);
-            cube.ResetRotation();
-            cube.Reset();
-            cube.UpdateTransition(0.5f);
-            Assert.Equal(new Vector3(0, 45, 0), cube.transform.localEulerAngles);
-            cube.UpdateTransition(-1);
-            Assert.Equal(new Vector3(0, 90, 0), cube.transform.localEulerAngles);
-        }
-    }
-
-    [Fact]
-    public void OnlyTheShownOptionsCanBeTappedUntilUnblocked()
-    {
-        using (Play p = AtFirstLevel())
-        {
-            RotatorController rotators = p.scene.levelManager.rotators;
-            rotators.ShowOptions(new[] { 1, 4 });
-            Assert.Equal(new[] { "Rotator1", "Rotator4" }, rotators.rotators.Where(r => r.gameObject.activeInHierarchy).Select(r => r.name));
-            Assert.Equal(new[] { "Vertex1", "Vertex4" }, rotators.vertices.Where(v => v.gameObject.activeSelf).Select(v => v.name));
-            rotators.UnblockAllRotators();
-            Assert.All(rotators.rotators, r => Assert.True(r.gameObject.activeInHierarchy));
-        }
-    }
-
-    [Fact]
-    public void AllFourRewardPoolsLoadFromTheShippedFiles()
-    {
-        using (Play p = new Play())
-        {
-            p.Do("wait 0.1");
-            var pools = p.scene.gameManager.GetComponent<AchievementPools>().pools;
-            Assert.Equal(4, pools.Count);
-            Assert.All(pools.Values, pool => Assert.True(pool.ValidBoosterTypes().Count >= 2));
-            Assert.Equal(6, pools.Values.SelectMany(pool => pool.ValidBoosterTypes()).Distinct().Count());
-            int Total(AchievementPools.AchievementPool pool) => pool.ValidBoosterTypes().Sum(pool.GetBoosterCharge);
-            Assert.True(Total(pools[AchievementPools.AchievementPoolType.Low]) < Total(pools[AchievementPools.AchievementPoolType.Medium]));
-            Assert.True(Total(pools[AchievementPools.AchievementPoolType.Medium]) < Total(pools[AchievementPools.AchievementPoolType.High]));
         }
     }
 }

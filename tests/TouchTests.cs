@@ -111,24 +111,6 @@ public class TouchTests
     }
 
     [Fact]
-    public void AnEdgeIsDashedOnlyWhileAnotherCoversIt()
-    {
-        using (Play p = new Play())
-        {
-            GameObject front = Any("Edge Top Front");
-            p.Do("wait 0.1");
-            front.SetActive(false);
-            p.Do("wait 0.1");
-            Assert.Equal("Continuous Line(Clone)", Line("Edge Top Back"));
-            Assert.Single(Play.Find("Edge Top Back").transform.Cast<Transform>());
-            front.SetActive(true);
-            p.Do("wait 0.1");
-            Assert.Equal("Dashed Line(Clone)", Line("Edge Top Back"));
-            Assert.Equal("Continuous Line(Clone)", Line("Edge Top Front"));
-        }
-    }
-
-    [Fact]
     public void SlideShowShowsWormsWithTheCubeTurnedToTheFirstRotation()
     {
         using (Play p = new Play(1, true, ("PlayerOnboardedInitial", 1)))

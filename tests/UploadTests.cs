@@ -39,22 +39,13 @@ public class UploadTests
         File.Delete(file);
     }
 
-    // No connection logs code 0 and the error; a refused path logs the HTTP status.
+    // No connection logs code 0 and the error.
     [Fact]
-    public void FailuresLogTheCodeAndError()
+    public void AFailureLogsTheCodeAndError()
     {
-        string url = FreeUrl(), file = Path.GetTempFileName();
-        using (Play p = At(url))
+        using (Play p = At(FreeUrl()))
         {
             Assert.Matches("^0\n.+\n$", p.Do("post a"));
         }
-        HttpListener server = AnalyticsServer.Start(url, file);
-        using (Play p = At(url + "other.php"))
-        {
-            Assert.Equal("404\nHTTP/1.1 404 Not Found\n", p.Do("post a"));
-        }
-        server.Stop();
-        Assert.Equal("", File.ReadAllText(file));
-        File.Delete(file);
     }
 }

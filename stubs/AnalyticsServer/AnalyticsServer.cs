@@ -1,5 +1,5 @@
-// Stand-in for the analytics server: listens at PREFIX, answers a POST of JSON to that path by
-// appending its csvString as one line to FILE (and printing it) with 200; anything else gets an error.
+// Stand-in for the analytics server: listens at PREFIX, answers a POST of JSON by appending its
+// csvString as one line to FILE (and printing it) with 200; anything else gets 400.
 // dotnet run --project stubs/AnalyticsServer -- http://127.0.0.1:PORT/ FILE
 using System;
 using System.IO;
@@ -22,7 +22,6 @@ public static class AnalyticsServer
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add(prefix);
         listener.Start();
-        string path = new Uri(prefix).AbsolutePath;
         new Thread(() =>
         {
             while (listener.IsListening)
@@ -36,18 +35,16 @@ public static class AnalyticsServer
                 {
                     return;
                 }
-                context.Response.StatusCode = Answer(context.Request, path, file);
+                context.Response.StatusCode = Answer(context.Request, file);
                 context.Response.Close();
             }
         }) { IsBackground = true }.Start();
         return listener;
     }
 
-    static int Answer(HttpListenerRequest request, string path, string file)
+    static int Answer(HttpListenerRequest request, string file)
     {
-        if (request.Url.AbsolutePath != path) return 404;
-        if (request.HttpMethod != "POST") return 405;
-        if (request.ContentType != "application/json") return 415;
+        if (request.HttpMethod != "POST" || request.ContentType != "application/json") return 400;
         string csv;
         try
         {

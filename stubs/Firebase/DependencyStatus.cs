@@ -4,7 +4,6 @@ namespace Firebase
 {
     public enum DependencyStatus
     {
-        Available,
-        UnavailableOther
+        Available
     }
 }

@@ -39,15 +39,12 @@ namespace Firebase.Analytics
             }
 
             StringBuilder line = new StringBuilder("analytics: ").Append(name);
-            if (parameters != null)
+            foreach (Parameter parameter in parameters)
             {
-                foreach (Parameter parameter in parameters)
-                {
-                    line.Append(' ')
-                        .Append(parameter.name)
-                        .Append('=')
-                        .Append(Convert.ToString(parameter.value, CultureInfo.InvariantCulture));
-                }
+                line.Append(' ')
+                    .Append(parameter.name)
+                    .Append('=')
+                    .Append(Convert.ToString(parameter.value, CultureInfo.InvariantCulture));
             }
             Console.WriteLine(line.ToString());
         }

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -71,7 +70,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         Material shared;
         bool ownCopy;
 
@@ -93,7 +91,6 @@ namespace UnityEngine
                 }
                 return shared;
             }
-            set { sharedMaterial = value; }
         }
     }
 
@@ -193,56 +190,13 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        // A blank PNG of the screen's size.
+        // A blank placeholder: the bytes of a 1x1 white PNG, as there is no renderer.
+        static readonly byte[] blank = Convert.FromHexString("89504E470D0A1A0A0000000D4948445200000001000000010802000000907753DE0000000C49444154789C63F8FFFF3F0005FE02FE0DEF46B80000000049454E44AE426082");
+
         public static void CaptureScreenshot(string filename)
         {
-            string dir = Path.GetDirectoryName(Path.GetFullPath(filename));
-            Directory.CreateDirectory(dir);
-            MemoryStream raw = new MemoryStream();
-            using (ZLibStream z = new ZLibStream(raw, CompressionLevel.Fastest, true))
-            {
-                byte[] row = new byte[1 + Screen.width * 3];
-                for (int i = 1; i < row.Length; i++) row[i] = 255;
-                for (int y = 0; y < Screen.height; y++) z.Write(row, 0, row.Length);
-            }
-            using (FileStream f = File.Create(filename))
-            {
-                f.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
-                byte[] header = new byte[13];
-                BigEndian(header, 0, Screen.width);
-                BigEndian(header, 4, Screen.height);
-                header[8] = 8;
-                header[9] = 2;
-                Chunk(f, "IHDR", header);
-                Chunk(f, "IDAT", raw.ToArray());
-                Chunk(f, "IEND", new byte[0]);
-            }
-        }
-
-        static void BigEndian(byte[] b, int at, int value)
-        {
-            b[at] = (byte)(value >> 24);
-            b[at + 1] = (byte)(value >> 16);
-            b[at + 2] = (byte)(value >> 8);
-            b[at + 3] = (byte)value;
-        }
-
-        static void Chunk(Stream s, string type, byte[] data)
-        {
-            byte[] head = new byte[8];
-            BigEndian(head, 0, data.Length);
-            Encoding.ASCII.GetBytes(type, 0, 4, head, 4);
-            s.Write(head);
-            s.Write(data);
-            uint crc = 0xffffffff;
-            foreach (byte b in head.Skip(4).Concat(data))
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xedb88320 ^ (crc >> 1) : crc >> 1;
-            }
-            byte[] tail = new byte[4];
-            BigEndian(tail, 0, (int)~crc);
-            s.Write(tail);
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filename)));
+            File.WriteAllBytes(filename, blank);
         }
     }
 
@@ -254,7 +208,6 @@ namespace UnityEngine
 
         public static string path
         {
-            get { return file; }
             set
             {
                 file = value;
@@ -366,9 +319,6 @@ namespace UnityEngine
         {
             if (type == typeof(string)) return value.GetString();
             if (type == typeof(int)) return value.GetInt32();
-            if (type == typeof(float)) return value.GetSingle();
-            if (type == typeof(bool)) return value.GetBoolean();
-            if (type.IsEnum) return Enum.ToObject(type, value.GetInt32());
             if (type.IsArray)
             {
                 Array array = Array.CreateInstance(type.GetElementType(), value.GetArrayLength());
@@ -381,13 +331,10 @@ namespace UnityEngine
 
         static void Write(Utf8JsonWriter writer, object value)
         {
-            switch (value)
+            if (value is string s)
             {
-                case null: writer.WriteNullValue(); return;
-                case string s: writer.WriteStringValue(s); return;
-                case bool b: writer.WriteBooleanValue(b); return;
-                case int i: writer.WriteNumberValue(i); return;
-                case float f: writer.WriteNumberValue(f); return;
+                writer.WriteStringValue(s);
+                return;
             }
             writer.WriteStartObject();
             foreach (FieldInfo f in Fields(value.GetType()))

@@ -21,11 +21,6 @@ namespace UnityEngine
             get { return new Vector2(0, 0); }
         }
 
-        public float magnitude
-        {
-            get { return (float)Math.Sqrt(x * x + y * y); }
-        }
-
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
             t = Mathf.Clamp01(t);
@@ -33,17 +28,9 @@ namespace UnityEngine
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
-        public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
-        public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).magnitude < 1e-5f; }
-        public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-
-        public override bool Equals(object other) { return other is Vector2 v && v.x == x && v.y == y; }
-        public override int GetHashCode() { return HashCode.Combine(x, y); }
-        public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##})", x, y); }
     }
 
     public struct Vector3
@@ -83,9 +70,7 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-        public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
         public static bool operator ==(Vector3 a, Vector3 b) { return (a - b).magnitude < 1e-5f; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
@@ -160,7 +145,6 @@ namespace UnityEngine
     {
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static int Min(int a, int b) { return a < b ? a : b; }
-        public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Clamp01(float t) { return t < 0 ? 0 : t > 1 ? 1 : t; }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
     }

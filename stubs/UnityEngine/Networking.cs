@@ -56,7 +56,6 @@ namespace UnityEngine.Networking
         public void SetRequestHeader(string name, string value)
         {
             if (name.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) contentType = value;
-            else message.Headers.TryAddWithoutValidation(name, value);
         }
 
         public UnityWebRequestAsyncOperation SendWebRequest()

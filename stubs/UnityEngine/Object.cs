@@ -49,20 +49,9 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return Instantiate(original, null);
-        }
-
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            if (original is GameObject go)
-            {
-                return (T)(Object)Cloner.Clone(go, parent);
-            }
-            Component c = (Component)(Object)original;
-            GameObject copy = Cloner.Clone(c.gameObject, parent);
-            return (T)(Object)copy.GetComponents().First(k => k.GetType() == c.GetType());
+            return (T)(Object)Cloner.Clone(original as GameObject, parent);
         }
 
         // Carried out at the end of the frame.
@@ -87,8 +76,6 @@ namespace UnityEngine
 
         public string tag = "Untagged";
         public int layer;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -213,28 +200,16 @@ namespace UnityEngine
         public override string name
         {
             get { return gameObject.name; }
-            set { gameObject.name = value; }
         }
 
         public string tag
         {
             get { return gameObject.tag; }
-            set { gameObject.tag = value; }
         }
 
         public T GetComponent<T>()
         {
             return gameObject.GetComponent<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return gameObject.GetComponentInChildren<T>();
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return gameObject.GetComponentsInChildren<T>();
         }
     }
 
@@ -271,7 +246,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentTransform; }
-            set { SetParent(value); }
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
@@ -281,11 +255,6 @@ namespace UnityEngine
             parentTransform = newParent;
             if (newParent != null) newParent.children.Add(this);
             if (worldPositionStays) position = world;
-        }
-
-        public int childCount
-        {
-            get { return children.Count; }
         }
 
         public Transform GetChild(int index)

@@ -53,8 +53,6 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled = true;
-
         public virtual Bounds bounds
         {
             get { return new Bounds(transform.position, Vector3.zero); }
@@ -64,7 +62,6 @@ namespace UnityEngine
     // Bounds are the axis-aligned box around the turned, scaled box, as in Unity.
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
 
         public override Bounds bounds
@@ -73,11 +70,10 @@ namespace UnityEngine
             {
                 Vector3 s = transform.lossyScale;
                 Num.Quaternion r = transform.rotation;
-                Vector3 c = transform.position + Vector3.From(Num.Vector3.Transform(new Num.Vector3(center.x * s.x, center.y * s.y, center.z * s.z), r));
                 Num.Vector3 extent = Num.Vector3.Abs(Num.Vector3.Transform(Num.Vector3.UnitX * size.x * s.x, r))
                     + Num.Vector3.Abs(Num.Vector3.Transform(Num.Vector3.UnitY * size.y * s.y, r))
                     + Num.Vector3.Abs(Num.Vector3.Transform(Num.Vector3.UnitZ * size.z * s.z, r));
-                return new Bounds(c, Vector3.From(extent));
+                return new Bounds(transform.position, Vector3.From(extent));
             }
         }
     }
@@ -98,7 +94,7 @@ namespace UnityEngine
             float best = float.PositiveInfinity;
             foreach (GameObject g in Runtime.Objects.Where(o => o.activeInHierarchy && (layerMask & (1 << o.layer)) != 0))
             {
-                foreach (BoxCollider box in g.components.OfType<BoxCollider>().Where(c => c.enabled))
+                foreach (BoxCollider box in g.components.OfType<BoxCollider>())
                 {
                     float distance;
                     if (Cross(ray, box.bounds, out distance) && distance <= maxDistance && distance < best)
@@ -221,7 +217,7 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {
@@ -230,12 +226,7 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    public enum KeyCode
-    {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
-    }
+    public enum KeyCode { None = 0, Space = 32, A = 97 }
 
     // What the host feeds in holds for the coming frame; a touch also presses mouse button 0.
     public static class Input
@@ -277,7 +268,7 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button)
         {
-            return button == 0 && touches.Any(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
+            return button == 0 && touches.Any(t => t.phase != TouchPhase.Ended);
         }
 
         public static bool GetMouseButtonDown(int button)
