@@ -57,14 +57,7 @@ namespace UnityEngine
         // Carried out at the end of the frame.
         public static void Destroy(Object obj)
         {
-            if (obj is GameObject go)
-            {
-                Runtime.QueueDestroy(go);
-            }
-            else if (obj is Component c)
-            {
-                Runtime.QueueDestroy(c);
-            }
+            if (obj is GameObject || obj is Component) Runtime.QueueDestroy(obj);
         }
     }
 
@@ -118,11 +111,6 @@ namespace UnityEngine
                 if (now && !before[i]) Runtime.Activated(subtree[i]);
                 else if (!now && before[i]) Runtime.Deactivated(subtree[i]);
             }
-        }
-
-        internal IEnumerable<Component> GetComponents()
-        {
-            return components;
         }
 
         public T GetComponent<T>()
