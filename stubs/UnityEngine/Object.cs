@@ -542,23 +542,7 @@ namespace UnityEngine
 
         static object Remap(object value, Dictionary<Object, Object> map)
         {
-            if (value is Object o)
-            {
-                return map.TryGetValue(o, out Object mapped) ? mapped : o;
-            }
-            if (value is Array array && typeof(Object).IsAssignableFrom(array.GetType().GetElementType()))
-            {
-                Array copy = (Array)array.Clone();
-                for (int i = 0; i < copy.Length; i++) copy.SetValue(Remap(copy.GetValue(i), map), i);
-                return copy;
-            }
-            if (value is IList list && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
-            {
-                IList copy = (IList)Activator.CreateInstance(value.GetType());
-                foreach (object item in list) copy.Add(Remap(item, map));
-                return copy;
-            }
-            return value;
+            return value is Object o && map.TryGetValue(o, out Object mapped) ? mapped : value;
         }
     }
 }

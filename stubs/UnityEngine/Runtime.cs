@@ -261,7 +261,6 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
         {
             CoroutineState c = new CoroutineState { owner = owner, routine = routine, methodName = methodName };
-            if (routine == null) return c;
             coroutines.Add(c);
             Advance(c);
             return c;
