@@ -39,5 +39,6 @@ public class AnalyticsProcessor : MonoBehaviour
         {
             Debug.Log("Analytics upload complete!");
         }
+        request.Dispose();
     }
 }

@@ -84,10 +84,6 @@ public class BoosterController : MonoBehaviour
         ActivateBooster(boosters[randomIndex]);
     }
 
-    /// <summary>
-    /// Adds to activeBoosters with no duplicate check, so activating an already active booster
-    /// lists it twice.
-    /// </summary>
     public void ActivateBooster(Booster b) {
         b.active = true;
         b.announced = false;
@@ -116,7 +112,11 @@ public class BoosterController : MonoBehaviour
                 Debug.Log("Booster not found.");
                 break;
         }
-        activeBoosters.Add(b);
+        // An already active booster stays listed once.
+        if (!activeBoosters.Contains(b))
+        {
+            activeBoosters.Add(b);
+        }
         // Throws NullReferenceException when no listener has subscribed to OnBoosterChange.
         OnBoosterChange(activeBoosters);
     }

@@ -10,8 +10,7 @@ public class CaptureScreenshot : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Listens for the Space key, so triggerKey has no effect here.
-        if (Input.GetKeyDown(KeyCode.Space))
+        if (Input.GetKeyDown(triggerKey))
         {
             // Example: additionalInfo "menu" and id 3 give Screenshots/screenshot_menu_3.png; the
             // id then rises so files are not overwritten.

@@ -119,6 +119,7 @@ public class ComboController : MonoBehaviour
 
     public void ResetLevel () {
         comboLevelStage = 0;
+        maximumLevelReached = false;
         multiplier = 1;
         currentLevel = 0;
         transitionProgress = 0;
@@ -159,8 +160,7 @@ public class ComboController : MonoBehaviour
     public void EnableComboText() {
         comboText.text = "x" + multiplier.ToString();
         comboText.gameObject.SetActive(true);
-        // Hides the text after a fixed 1 second; comboTextLifetime is not used here.
-        Invoke("DisableComboText", 1.0f);
+        Invoke("DisableComboText", comboTextLifetime);
     }
 
     public void DisableComboText() {

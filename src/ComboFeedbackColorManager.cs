@@ -7,9 +7,11 @@ public class ComboFeedbackColorManager : MonoBehaviour
     public Color[] levelColors;
 
     private void Start() {
-        // Subscribes to a static event with no matching unsubscribe, so a destroyed instance stays
-        // in the handler list.
         ComboController.OnComboBarStageChange += SetColor;
+    }
+
+    private void OnDestroy() {
+        ComboController.OnComboBarStageChange -= SetColor;
     }
 
     private void SetColor() {

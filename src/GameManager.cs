@@ -234,10 +234,10 @@ public class GameManager : MonoBehaviour
             PlayerPrefs.SetInt("LifetimeScore", lifetimeScore);
             PlayerPrefs.SetInt("GamesPlayed", gamesPlayed);
 
-            PlayerPrefs.SetInt("TotalCompletedLevels", totalCompletedLevels + completedLevelsLastGame);
-            // Stored totals are the loaded value plus this game, and the in-memory totals are not
-            // updated, so a second game in one session writes loaded plus that game only.
-            PlayerPrefs.SetFloat("TotalCompletedLevelTime", totalCompletedLevelTime + totalLevelTimeLastGame);
+            totalCompletedLevels += completedLevelsLastGame;
+            totalCompletedLevelTime += totalLevelTimeLastGame;
+            PlayerPrefs.SetInt("TotalCompletedLevels", totalCompletedLevels);
+            PlayerPrefs.SetFloat("TotalCompletedLevelTime", totalCompletedLevelTime);
 
             // Average time is rounded to one decimal through a string, e.g. 25.3 s over 4 levels
             // gives 6.325, sent as 6.3.
@@ -310,11 +310,10 @@ public class GameManager : MonoBehaviour
             {
                 PlayerPrefs.SetInt("CaptainNook", 1);
                 particles.Play();
+                // Set once the reward is stored so later increases in the same game do not replay
+                // the particles.
+                highscoreBeaten = true;
             }
-
-            // Set after the first beat so later increases in the same game do not replay the
-            // particles.
-            highscoreBeaten = true;
 
             if (OnHighscoreChange != null)
             {

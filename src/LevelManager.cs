@@ -592,7 +592,9 @@ public class LevelManager : MonoBehaviour
                     if (currentLevel.levelStarted)
                     {
                         levelTime = Time.time;
-                        if (!boosters.GetBooster(Booster.BoosterType.Timestop).active && levelId > noTimerFirstLevelCount)
+                        if (levelId > noTimerFirstLevelCount
+                            && (!boosters.GetBooster(Booster.BoosterType.Timestop).active || currentLevel.levelType == LevelType.MatchFast)
+                            && !godMode)
                         {
                             timer.TimerResume();
                         }
@@ -660,8 +662,11 @@ public class LevelManager : MonoBehaviour
             case LevelState.Paused:
                 timer.TimerPause();
                 // Time played up to the pause is banked here, because levelTime is set again on
-                // resume.
-                timeElapsed += Time.time - levelTime;
+                // resume; outside a running level it is already banked or not counted.
+                if (returnToAfterPause == LevelState.Level)
+                {
+                    timeElapsed += Time.time - levelTime;
+                }
                 break;
             default:
                 break;

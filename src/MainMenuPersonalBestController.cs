@@ -7,6 +7,11 @@ public class MainMenuPersonalBestController : MonoBehaviour
         GameManager.OnHighscoreChange += DetermineExistence;
     }
 
+    private void OnDestroy()
+    {
+        GameManager.OnHighscoreChange -= DetermineExistence;
+    }
+
     private void DetermineExistence(string message, GameManager.GameData data)
     {
         // Shown only once a positive highscore exists.

@@ -16,10 +16,14 @@ public class ObjectSpinController : MonoBehaviour
     {
         rb = GetComponent<Rigidbody>();
     }
-    private void FixedUpdate()
+    // Presses and releases are read every frame, as a frame may run no physics step.
+    void Update()
     {
         MouseButtonDown();
         MouseButtonUp();
+    }
+    private void FixedUpdate()
+    {
         if (Input.GetMouseButton(0) && isMouseDown)
         {
             // Negated so dragging right spins the opposite way about local up; a faster swipe

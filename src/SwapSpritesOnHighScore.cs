@@ -16,10 +16,14 @@ public class SwapSpritesOnHighScore : MonoBehaviour
     {
         image = GetComponent<Image>();
 
-        // Subscribed in Start and never removed, so the static events keep a reference after this
-        // object is destroyed.
         GameManager.OnNewGame += OnNewGame;
         GameManager.OnHighscoreChange += OnHighscoreChange;
+    }
+
+    void OnDestroy()
+    {
+        GameManager.OnNewGame -= OnNewGame;
+        GameManager.OnHighscoreChange -= OnHighscoreChange;
     }
 
     private void OnNewGame(string message, GameManager.GameData data) { SetSprite(normalSprite); }

@@ -34,6 +34,19 @@ public class MenuTests
             string time = (PlayerPrefs.GetFloat("TotalCompletedLevelTime") / 2).ToString("0.#") + "s";
             Assert.Equal(new[] { "1", "1", "1", time }, Stats());
             Assert.Equal("1", Text("Personal Best"));
+            // A later game in the same session adds to the saved totals.
+            float before = PlayerPrefs.GetFloat("TotalCompletedLevelTime");
+            p.Do("click close-stats", "click play", "wait 1", "click continue", "wait 2.5");
+            p.Do("tap " + StartTests.WrongRotator(p), "wait 3");
+            Assert.Equal(3, PlayerPrefs.GetInt("TotalCompletedLevels"));
+            Assert.True(PlayerPrefs.GetFloat("TotalCompletedLevelTime") > before);
+            // A destroyed label no longer follows the best.
+            GameObject label = p.scene.ui.highscoreTexts[0].gameObject;
+            p.Do("click reset");
+            Object.Destroy(label);
+            p.Do("wait 0.1");
+            p.scene.gameManager.AddScore(5);
+            Assert.False(label.activeSelf);
         }
     }
 

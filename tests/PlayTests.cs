@@ -106,6 +106,10 @@ public class PlayTests
             ComboController combo = p.scene.gameManager.GetComponent<ComboController>();
             Assert.Equal(1, combo.multiplier);
             Assert.Equal(0, combo.comboProgressUIBars[0].fillAmount);
+            // A destroyed feedback image no longer follows the stages.
+            Object.Destroy(feedback.gameObject);
+            p.Do("wait 0.1");
+            combo.LevelUp();
         }
     }
 
@@ -235,6 +239,12 @@ public class PlayTests
             Assert.Contains("sound: reward", s);
             Assert.Equal(0, PlayerPrefs.GetInt("CaptainNook"));
             Assert.Single(Boosters(p).activeBoosters);
+            // A destroyed badge no longer follows the best.
+            Image badge = Play.Find("Score Badge").GetComponent<Image>();
+            Object.Destroy(badge.gameObject);
+            p.Do("wait 0.1");
+            p.scene.gameManager.AddScore(5);
+            Assert.Equal("score-badge", badge.sprite.name);
         }
     }
 
@@ -284,7 +294,7 @@ public class PlayTests
             c.LevelUp();
             Assert.Equal((4, 10, 33), (c.comboLevelStage, c.GetCurrentComboBar().level, c.multiplier));
             c.ResetLevel();
-            Assert.Equal((0, 0, 1), (c.comboLevelStage, c.GetCurrentComboBar().level, c.multiplier));
+            Assert.Equal((0, 0, 1, false), (c.comboLevelStage, c.GetCurrentComboBar().level, c.multiplier, c.maximumLevelReached));
         }
     }
 
@@ -308,6 +318,8 @@ public class PlayTests
             b.ChargeDown(luck, 1);
             Assert.False(luck.active);
             Assert.DoesNotContain(luck, b.activeBoosters);
+            b.ActivateBooster(b.GetBooster(B.Life));
+            Assert.Equal(b.activeBoosters.Distinct(), b.activeBoosters);
         }
     }
 

@@ -89,5 +89,11 @@ namespace UnityEngine.Networking
             });
             return op;
         }
+
+        // Releases the request and the content it carried.
+        public void Dispose()
+        {
+            message.Dispose();
+        }
     }
 }
