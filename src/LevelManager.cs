@@ -361,7 +361,7 @@ public class LevelManager : MonoBehaviour
     /// </summary>
     private void Win()
     {
-        Booster granola = boosters.GetBooster(Booster.BoosterType.NookedUp);
+        Booster nookedUp = boosters.GetBooster(Booster.BoosterType.NookedUp);
 
         GameManager.Instance.SetTotalCompletedLevelTime(timeElapsed);
 
@@ -369,12 +369,12 @@ public class LevelManager : MonoBehaviour
         {
             // While NookedUp is active, each win gives 5 base points instead of scorePerLevel,
             // still multiplied by the combo.
-            GameManager.Instance.AddScore(granola.active ? 5 : scorePerLevel, combo.multiplier);
+            GameManager.Instance.AddScore(nookedUp.active ? 5 : scorePerLevel, combo.multiplier);
             LevelManager.TransitionType transitionType = LevelManager.TransitionType.Combo;
 
-            if (granola.active)
+            if (nookedUp.active)
             {
-                boosters.ChargeDown(granola, 1);
+                boosters.ChargeDown(nookedUp, 1);
             }
 
             // A win within comboTimeThreshold seconds raises the combo; a slower win resets it,
