@@ -754,8 +754,7 @@ public class LevelManager : MonoBehaviour
 
         if (godMode)
         {
-            int randomRotationIndex = currentLevel.solutionId;
-            playerChoice.rotation = rotations[randomRotationIndex];
+            playerChoice.rotation = rotations[currentLevel.solutionId];
         }
         else
         {
