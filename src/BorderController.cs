@@ -46,7 +46,7 @@ public class BorderController : MonoBehaviour
         Vector3 screenPos = Camera.main.WorldToScreenPoint(borderCollider.bounds.center);
 
         LayerMask mask = LayerMask.GetMask("Frame");
-        if (Physics.Raycast(Camera.main.ScreenPointToRay(screenPos), out RaycastHit hit, 50f, (int) mask))
+        if (Physics.Raycast(Camera.main.ScreenPointToRay(screenPos), out RaycastHit hit, 50f, mask))
         {
             if (hit.collider == borderCollider)
             {
