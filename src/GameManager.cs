@@ -118,9 +118,8 @@ public class GameManager : MonoBehaviour
     {
         foreach (ShapeDataObj shapeData in shapeDataObjects)
         {
-            // Only shapes that have used up some rotations are refilled; this assumes a full set
-            // holds 7 entries.
-            if (shapeData.availableRotations.Count < 7)
+            // Only shapes that have used up some rotations are refilled.
+            if (shapeData.availableRotations.Count < ShapeDataObj.RotationCount)
             {
                 shapeData.ResetAvailableRotations();
             }

@@ -7,7 +7,7 @@ using UnityEngine;
 public class ShapeDataObj : ScriptableObject
 {
     // GameManager treats fewer than this many entries as a used pool.
-    const int RotationCount = 7;
+    public const int RotationCount = 7;
 
     public int shapeIdx;
     public ShapeType type;
