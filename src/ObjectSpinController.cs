@@ -5,7 +5,7 @@ public class ObjectSpinController : MonoBehaviour
 {
     public Camera objectCam;
     [SerializeField]
-    public float speedRotation = (0.03f);
+    public float speedRotation = 0.03f;
     private string OBJECT_TAG = "MenuLetter";
     public bool isRotating = false;
     private bool isMouseDown = false;
